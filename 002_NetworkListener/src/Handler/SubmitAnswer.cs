@@ -30,19 +30,19 @@ namespace NetworkListener.Handler
             string resultRes;
             switch (result)
             {
-                case Match.SubmitResultEnum.SubmitTimeOut:
+                case Match.SubmitResultEnum.OutOfTime:
                     resultRes = "REJECTED:Submitting is out of time.";
                     break;
-                case Match.SubmitResultEnum.PlayerError:
+                case Match.SubmitResultEnum.InvalidPlayerID:
                     resultRes = "REJECTED:Invalid player ID.";
                     break;
                 case Match.SubmitResultEnum.ParameterOutOfBounds:
                     resultRes = "REJECTED:Parameter out of bounds.";
                     break;
-                case Match.SubmitResultEnum.CountTooMany:
+                case Match.SubmitResultEnum.ExceededLimitOfSubmittingCount:
                     resultRes = "REJECTED:Exceeded limit of submitting count.";
                     break;
-                case Match.SubmitResultEnum.Succeeded:
+                case Match.SubmitResultEnum.Accepted:
                     resultRes = "ACCEPTED";
                     break;
                 default:
