@@ -28,7 +28,7 @@ namespace AlraRex.Tests
         public static Match CreateMatch(params string[] names)
         {
             var players = names.Select(n => IDField.GetStringHashID(n));
-            return new Match(ReadMatchInfo(), players.Select(p => Tuple.Create(p, p.ToString())));
+            return new Match(ReadMatchInfo(), players);
         }
 
         public static BinaryField Field(params string[] rows)

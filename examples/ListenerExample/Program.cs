@@ -21,7 +21,7 @@ namespace ListenerExample
             }
             // Player IDs are made from the names as MatchManagementTab.AddPlayer does.
             var players = args.Skip(2).Select(name => IDField.GetStringHashID(name)).ToList();
-            var match = new Match(matchInfo, players.Select(p => Tuple.Create(p, p.ToString())));
+            var match = new Match(matchInfo, players);
             players.ForEach(p => Console.WriteLine(p + " " + p.ID));
 
             match.Start();
