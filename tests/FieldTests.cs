@@ -80,6 +80,12 @@ namespace AlraRex.Tests
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(1, 0).ToArgb());
                 Assert.True(bitmap.ConvertToBinaryFieldFromBitmap() == field);
             }
+            using (var grey = new Bitmap(2, 1))
+            {
+                grey.SetPixel(0, 0, Color.FromArgb(96, 96, 96));
+                grey.SetPixel(1, 0, Color.FromArgb(160, 160, 160));
+                Assert.True(grey.ConvertToBinaryFieldFromBitmap() == TestData.Field("10"));
+            }
         }
 
         [Fact]

@@ -41,9 +41,9 @@ namespace AlraRex.CoreLibrary
                 for (int j = 0; j < res.Height; j++)
                 {
                     var color = pixels[j * width + i];
-                    // A pixel becomes true when the bytes at bits 24, 16 and 0 sum to at most 384
-                    // (0x100 * 3 / 2).
-                    res[i, j] = (((color >> 24) & 0xFF) + ((color >> 16) & 0xFF) + (color & 0xFF)) <= 0x100 * 3 / 2;
+                    // A pixel becomes true when its red, green and blue bytes (bits 16, 8 and 0)
+                    // sum to at most 384 (0x100 * 3 / 2).
+                    res[i, j] = (((color >> 16) & 0xFF) + ((color >> 8) & 0xFF) + (color & 0xFF)) <= 0x100 * 3 / 2;
                 }
             }
             return res;

@@ -85,7 +85,7 @@ namespace AlraRex.CoreLibrary
                 {
                     var color = pixels[j * width + i];
                     // Uses the same threshold as the System.Drawing reader.
-                    res[i, j] = (((color >> 24) & 0xFF) + ((color >> 16) & 0xFF) + (color & 0xFF)) <= 0x100 * 3 / 2;
+                    res[i, j] = (((color >> 16) & 0xFF) + ((color >> 8) & 0xFF) + (color & 0xFF)) <= 0x100 * 3 / 2;
                 }
             }
             return res;
