@@ -125,6 +125,21 @@ namespace AlraRex.Tests
         }
 
         [Fact]
+        public void DecideRank_Match_CountsEveryProblem()
+        {
+            var one = new Match(new MatchInfo(new StringReader("one\n1\n600000\n" + TestData.Problem0)), new[] { Alice, Bob });
+            one.Start();
+            one.SubmitAnswer(Alice, 0, At(one.TimeOfGameStart.Value, 30, "1\n1 1 1\n"));
+            Assert.Equal(new[] { "alice 0 1 30", "bob 4 0 0" }, RankData.DecideRank(one).Select(r => r.ToString()));
+
+            var three = new Match(new MatchInfo(new StringReader("three\n3\n600000\n600000\n600000\n" + TestData.Problem0 + TestData.Problem1 + TestData.Problem1)), new[] { Alice, Bob });
+            var start = DateTime.Now.AddMinutes(-21);
+            three.TimeOfGameStart = start;
+            Assert.Equal(Match.SubmitResultEnum.Accepted, three.SubmitAnswer(Bob, 2, At(start, 1210, "3\n0 0 0\n0 2 0\n0 1 1\n")));
+            Assert.Equal(new[] { "bob 7 3 10", "alice 10 0 0" }, RankData.DecideRank(three).Select(r => r.ToString()));
+        }
+
+        [Fact]
         public void MatchResult_ReadBack_HasThePlayersAndAnswers()
         {
             var match = TestData.CreateMatch("alice", "bob");

@@ -12,10 +12,9 @@ namespace AlraRex.Tests
     /// </summary>
     static class TestData
     {
-        public const string MatchInfoText =
-            "test match\n2\n600000\n600000\n" +
-            "4\n4\n0000\n0000\n0000\n0000\n4\n4\n0000\n0110\n0110\n0000\n2\n1\n1\n1\n2\n2\n11\n11\n" +
-            "3\n2\n101\n010\n3\n2\n000\n000\n1\n1\n1\n1\n";
+        public const string Problem0 = "4\n4\n0000\n0000\n0000\n0000\n4\n4\n0000\n0110\n0110\n0000\n2\n1\n1\n1\n2\n2\n11\n11\n";
+        public const string Problem1 = "3\n2\n101\n010\n3\n2\n000\n000\n1\n1\n1\n1\n";
+        public const string MatchInfoText = "test match\n2\n600000\n600000\n" + Problem0 + Problem1;
 
         public static MatchInfo ReadMatchInfo()
         {

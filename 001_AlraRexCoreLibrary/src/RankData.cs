@@ -143,11 +143,14 @@ namespace AlraRex.CoreLibrary
         /// <returns>ランキング順(1位を先頭=[0]とする)のリスト</returns>
         public static IList<RankData> DecideRank(Match match)
         {
-            // Only problems 0 and 1 are combined. Any further problems are left out of this
-            // ranking.
+            // Every problem of the match is added to the ranking in turn.
             var r1 = DecideRank(match, 0);
-            var r2 = DecideRank(match, 1);
-            return DecideRank(r1, r2);
+            for (int i = 1; i < match.Games.Count; i++)
+            {
+                var r2 = DecideRank(match, i);
+                r1 = DecideRank(r1, r2);
+            }
+            return r1;
         }
         /// <summary>
         /// 指定した2つのランキングデータを合計して扱います。
