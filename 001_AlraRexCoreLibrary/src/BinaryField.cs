@@ -301,7 +301,8 @@ namespace AlraRex.CoreLibrary
         #region Equals and operators
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal fields have the same size, so the size alone gives equal fields equal codes.
+            return Width ^ (Height << 16);
         }
         public bool Equals(BinaryField other)
         {

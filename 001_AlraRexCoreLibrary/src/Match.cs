@@ -218,11 +218,15 @@ namespace AlraRex.CoreLibrary
             }
             // Checks the number of previous submissions, so up to 11 are accepted for each player
             // and problem. Invalid or late submissions are rejected before they are counted.
-            if (Games[gameIndex].GetSubmitCount(playerID) > 10)
+            // The lock keeps the check and the submission together when requests arrive at once.
+            lock (Games[gameIndex])
             {
-                return SubmitResultEnum.ExceededLimitOfSubmittingCount;
+                if (Games[gameIndex].GetSubmitCount(playerID) > 10)
+                {
+                    return SubmitResultEnum.ExceededLimitOfSubmittingCount;
+                }
+                Games[gameIndex].SubmitAnswer(playerID, ans);
             }
-            Games[gameIndex].SubmitAnswer(playerID, ans);
             if (this.CorrectAnswerSubmited != null)
             {
                 // The event is raised for every accepted submission, not only for correct ones.
