@@ -32,6 +32,10 @@ namespace NetworkListener
             logDate = DateTime.Now;
             //空のログファイルを作成する
             File.WriteAllText(logFilePath, "");
+            if (log != null)
+            {
+                log.Dispose();
+            }
             log = new TextWriterTraceListener(logFilePath);
             
         }
