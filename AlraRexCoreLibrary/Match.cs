@@ -227,14 +227,14 @@ namespace AlraRex.CoreLibrary
                 }
                 Games[gameIndex].SubmitAnswer(playerID, ans);
             }
-            if (this.CorrectAnswerSubmited != null)
+            if (this.AnswerSubmited != null)
             {
-                // The event is raised for every accepted submission, not only for correct ones.
-                this.CorrectAnswerSubmited(ans, gameIndex, playerID);
+                // The event is raised for every accepted submission.
+                this.AnswerSubmited(ans, gameIndex, playerID);
             }
             return SubmitResultEnum.Accepted;
         }
-        public event Action<Answer, int, IDField> CorrectAnswerSubmited;
+        public event Action<Answer, int, IDField> AnswerSubmited;
 
         public bool IsActiveGame(int gameIndex)
         {

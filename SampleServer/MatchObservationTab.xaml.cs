@@ -80,7 +80,7 @@ namespace SampleServer
             {
                 match = value;
                 // The handler is attached before the listener is created on port 80.
-                match.CorrectAnswerSubmited += new Action<Answer, int,IDField>(match_AnswerSubmited);
+                match.AnswerSubmited += new Action<Answer, int,IDField>(match_AnswerSubmited);
 
                 //ネットワークによる接続の待ち受けを開始する
                 try

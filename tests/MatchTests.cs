@@ -33,7 +33,7 @@ namespace AlraRex.Tests
         {
             var match = TestData.CreateMatch("alice", "bob");
             var raised = new List<Tuple<Answer, int, IDField>>();
-            match.CorrectAnswerSubmited += (a, i, p) => raised.Add(Tuple.Create(a, i, p));
+            match.AnswerSubmited += (a, i, p) => raised.Add(Tuple.Create(a, i, p));
             match.Start();
 
             var answer = Answer.ParseAnswer("1\n1 1 1\n");
