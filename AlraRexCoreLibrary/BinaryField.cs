@@ -143,15 +143,15 @@ namespace AlraRex.CoreLibrary
             int bitPos = diff;
             for (int i = 0; i < RealWidth; i++)
             {
-                uint ucount = 0;
+                uint word = 0;
                 while (bitPos < FieldBitCount)
                 {
-                    ucount <<= 1;
-                    ucount |= (uint)((index >= src.Length) ? 0 : src[index] ? 1 : 0);
+                    word <<= 1;
+                    word |= (uint)((index >= src.Length) ? 0 : src[index] ? 1 : 0);
                     bitPos++;
                     index++;
                 }
-                map[getRealIndex(i, y)] = ucount;
+                map[getRealIndex(i, y)] = word;
                 bitPos = 0;
             }
         }
@@ -267,12 +267,12 @@ namespace AlraRex.CoreLibrary
             // that fall in the padding of the last word are ignored by CountFalse because of
             // LastMask.
             int edX = Math.Min(RealWidth, goalX + fil.RealWidth);
-            int nbtm = edX - stX;
+            int nbWords = edX - stX;
             for (int y = stY; y < edY; y++)
             {
                 int myPos = getRealIndex(stX, y);
                 int fiPos = fil.getRealIndex(stX - goalX, y - top);
-                for (int i = 0; i < nbtm; ++i)
+                for (int i = 0; i < nbWords; ++i)
                 {
                     map[i + myPos] ^= fil.map[i + fiPos];
                 }

@@ -16,17 +16,17 @@ namespace AlraRex.CoreLibrary
         public readonly BinaryField FinalField;
         public readonly ReadOnlyCollection<BinaryFieldFilter> Filters;
 
-        public GameInfo(BinaryField initialFiled, BinaryField finalField, IEnumerable<BinaryField> filters)
+        public GameInfo(BinaryField initialField, BinaryField finalField, IEnumerable<BinaryField> filters)
         {
             // Start and goal must have the same width and height. Filters are not checked against
             // them.
-            if (initialFiled.Width != finalField.Width ||
-                initialFiled.Height != finalField.Height)
+            if (initialField.Width != finalField.Width ||
+                initialField.Height != finalField.Height)
             {
                 throw new ArgumentException("最初と最後の盤面サイズは同じであるべき");
             }
 
-            this.InitialField = initialFiled;
+            this.InitialField = initialField;
             this.FinalField = finalField;
             this.Filters = filters.Select(x => new BinaryFieldFilter(x)).ToList().AsReadOnly();
         }

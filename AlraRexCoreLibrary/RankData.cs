@@ -98,10 +98,10 @@ namespace AlraRex.CoreLibrary
             // Adds up the durations of the earlier problems so that time is measured from the
             // start of this problem. For example, with 300000 ms per problem and index 2, 600 s is
             // subtracted.
-            int sec = 0;
+            int startMilliSeconds = 0;
             for (int i = 0; i < index; i++)
             {
-                sec += match.MatchInfo.MilliSecondsOfGames[i];
+                startMilliSeconds += match.MatchInfo.MilliSecondsOfGames[i];
             }
             // Requires TimeOfGameStart to have a value whenever some player has an answer for this
             // problem.
@@ -115,7 +115,7 @@ namespace AlraRex.CoreLibrary
                 this.NbTotalStep += a.Records.Count;
                 // The cast to int applies to the milliseconds before the division by 1000, so the
                 // seconds are truncated. For example, 12999 ms gives 12.
-                this.TotalSeconds += (int)(a.SubmitTime - match.TimeOfGameStart.Value - sec.ToTimeSpan()).TotalMilliseconds / 1000;
+                this.TotalSeconds += (int)(a.SubmitTime - match.TimeOfGameStart.Value - startMilliSeconds.ToTimeSpan()).TotalMilliseconds / 1000;
                 a.Records.ForEach(y => f.Apply(g.GameInfo.Filters[y.FilterIndex], y.Pos));
             }
             // Cells in total minus cells that match the final field gives the number of cells that

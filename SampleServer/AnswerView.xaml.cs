@@ -37,9 +37,9 @@ namespace SampleServer
             }
         }
 
-        public void UpdateView(Answer anwer, int gameIndex)
+        public void UpdateView(Answer answer, int gameIndex)
         {
-            viewControls[gameIndex].UpdateView(anwer);
+            viewControls[gameIndex].UpdateView(answer);
         }
 
 

@@ -91,7 +91,7 @@ namespace SampleServer
 
                 // Select is lazy, so stamp files are only read when AddRange runs, still inside
                 // the try.
-                var stampLIst = stampPaths.Select(i => loadImage(i));
+                var stamps = stampPaths.Select(i => loadImage(i));
                 var found = new BinaryField(1,1);
                 found[0,0] = true;
 
@@ -100,7 +100,7 @@ namespace SampleServer
                 // This stamp is always index 0, so each chosen stamp sits one index later than its
                 // file order.
                 stampList.Add(found);
-                stampList.AddRange(stampLIst);
+                stampList.AddRange(stamps);
 
                 return new GameInfo(beforeBF, afterBF, stampList);
             }
@@ -304,11 +304,11 @@ namespace SampleServer
             ValidateMatchInfo();
         }
 
-        private void ApplyDefaultValue<T>(ref T var, T defaultValue)
+        private void ApplyDefaultValue<T>(ref T value, T defaultValue)
         {
-            if (var == null)
+            if (value == null)
             {
-                var = defaultValue;
+                value = defaultValue;
             }
         }
 

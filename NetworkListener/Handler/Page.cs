@@ -128,13 +128,13 @@ namespace NetworkListener.Handler
 
             public Query (System.Collections.Specialized.NameValueCollection queryString)
             {
-                MatchID = IDField.Parse(ValueOrDeDefaultString(queryString["MatchID"], "0"));
-                PlayerID = IDField.Parse(ValueOrDeDefaultString(queryString["PlayerID"], "0"));
-                ProblemNumber = Int32.Parse(ValueOrDeDefaultString(queryString["ProblemNumber"], "0"));
+                MatchID = IDField.Parse(ValueOrDefaultString(queryString["MatchID"], "0"));
+                PlayerID = IDField.Parse(ValueOrDefaultString(queryString["PlayerID"], "0"));
+                ProblemNumber = Int32.Parse(ValueOrDefaultString(queryString["ProblemNumber"], "0"));
             }
 
 
-            private static string ValueOrDeDefaultString(string s, string def)
+            private static string ValueOrDefaultString(string s, string def)
             {
                 if (!string.IsNullOrEmpty(s))
                     return s;
