@@ -34,11 +34,11 @@ namespace AlraRex.CoreLibrary
         {
             // The ±10000 bounds keep positions within a span that BinaryField.Apply can handle for
             // both negative and positive offsets.
-            if (Pos.X < -10000 || 10000 < Pos.X)
+            if (Pos.X < ConstValues.FilterPosMin || ConstValues.FilterPosMax < Pos.X)
             {
                 return false;
             }
-            if (Pos.Y < -10000 || 10000 < Pos.Y)
+            if (Pos.Y < ConstValues.FilterPosMin || ConstValues.FilterPosMax < Pos.Y)
             {
                 return false;
             }

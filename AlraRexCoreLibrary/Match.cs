@@ -221,7 +221,7 @@ namespace AlraRex.CoreLibrary
             // The lock keeps the check and the submission together when requests arrive at once.
             lock (Games[gameIndex])
             {
-                if (Games[gameIndex].GetSubmitCount(playerID) > 10)
+                if (Games[gameIndex].GetSubmitCount(playerID) > ConstValues.MaxCountOfSubmitAnswer)
                 {
                     return SubmitResultEnum.ExceededLimitOfSubmittingCount;
                 }
