@@ -53,8 +53,7 @@ namespace AlraRex.CoreLibrary
             // by the sender.
             var now = DateTime.Now;
             StringReader r = new StringReader(submitString);
-            var l = ParseFilterOperation(r);
-            return new Answer(now, l);
+            return new Answer(now, ParseFilterOperation(r));
         }
         public bool IsValid(GameInfo gi)
         {
@@ -77,8 +76,7 @@ namespace AlraRex.CoreLibrary
             var ret = new List<FilterOperation>();
             countAns.TimesRepeat(i =>
                 {
-                    FilterOperation tmp = new FilterOperation(r);
-                    ret.Add(tmp);
+                    ret.Add(new FilterOperation(r));
                 });
             return ret.AsReadOnly();
         }

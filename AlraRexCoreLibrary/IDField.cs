@@ -52,10 +52,9 @@ namespace AlraRex.CoreLibrary
 
         public static IDField GetStringHashID(string name)
         {
-            var str = name;
             using (var sha256Hash = new SHA256Managed())
             {
-                var source = Encoding.Unicode.GetBytes(str);
+                var source = Encoding.Unicode.GetBytes(name);
                 var hash = sha256Hash.ComputeHash(source);
                 uint a = 0;
                 for (int i = 0; i < hash.Length; i++)

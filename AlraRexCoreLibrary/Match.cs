@@ -174,8 +174,7 @@ namespace AlraRex.CoreLibrary
             var glist = new List<Game>(countGame);
             countGame.TimesRepeat(i =>
             {
-                Game t = new Game(r, this.MatchInfo.Problems[i]);
-                glist.Add(t);
+                glist.Add(new Game(r, this.MatchInfo.Problems[i]));
             });
             this.Games = glist.AsReadOnly();
         }

@@ -151,8 +151,7 @@ namespace SampleServer
             var gameInfos = matchInfo.Problems.ToList();
             gameInfos[index] = gi;
 
-            var problems = gameInfos;
-            UpdateMatchInfo(problems: problems);
+            UpdateMatchInfo(problems: gameInfos);
         }
 
         private void Game0EditButton_Click(object sender, RoutedEventArgs e)
@@ -236,8 +235,7 @@ namespace SampleServer
             });
             // The name is applied even when it holds characters not allowed in file names; the
             // check above only warns.
-            var name = textBoxMatchName.Text;
-            UpdateMatchInfo(name: name);
+            UpdateMatchInfo(name: textBoxMatchName.Text);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -246,8 +244,7 @@ namespace SampleServer
             // Adds 60000 ms, one minute, with no upper limit.
             times[0] = times[0] + 60 * 1000;
 
-            var milliSecondsOfGames = times;
-            UpdateMatchInfo(milliSecondsOfGames: milliSecondsOfGames);
+            UpdateMatchInfo(milliSecondsOfGames: times);
         }
 
         private void Button_Click_2(object sender, RoutedEventArgs e)
@@ -259,8 +256,7 @@ namespace SampleServer
                 times[0] = times[0] - 60 * 1000;
             }
 
-            var milliSecondsOfGames = times;
-            UpdateMatchInfo(milliSecondsOfGames: milliSecondsOfGames);
+            UpdateMatchInfo(milliSecondsOfGames: times);
         }
 
         private void Button_Click_3(object sender, RoutedEventArgs e)
@@ -268,8 +264,7 @@ namespace SampleServer
             var times = new List<int>(matchInfo.MilliSecondsOfGames);
             times[1] = times[1] + 60 * 1000;
 
-            var milliSecondsOfGames = times;
-            UpdateMatchInfo(milliSecondsOfGames: milliSecondsOfGames);
+            UpdateMatchInfo(milliSecondsOfGames: times);
         }
 
         private void Button_Click_4(object sender, RoutedEventArgs e)
@@ -280,8 +275,7 @@ namespace SampleServer
                 times[1] = times[1] - 60 * 1000;
             }
 
-            var milliSecondsOfGames = times;
-            UpdateMatchInfo(milliSecondsOfGames: milliSecondsOfGames);
+            UpdateMatchInfo(milliSecondsOfGames: times);
         }
 
         /// <summary>

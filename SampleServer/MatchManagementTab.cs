@@ -76,13 +76,12 @@ namespace SampleServer
 
         private void ButtonListenRequest_Click(object sender, RoutedEventArgs e)
         {
-            var pla = players.Select(p => Tuple.Create(p, p.ToString()));
-            var mat = new Match(matchInfo, pla);
+            var match = new Match(matchInfo, players.Select(p => Tuple.Create(p, p.ToString())));
             // Raised only if a handler is attached; the button is disabled either way, so a match
             // is created only once per click.
             if (matchCreated != null)
             {
-                matchCreated(mat);
+                matchCreated(match);
             }
             (sender as Button).IsEnabled = false;
         }

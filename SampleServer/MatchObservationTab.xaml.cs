@@ -31,9 +31,8 @@ namespace SampleServer
         {
             public LogEntry(Answer answer,IDField playerID)
             {
-                var time = answer.SubmitTime;
                 // Only the time of day is shown; the date is dropped.
-                TimeStamp = time.ToString("HH:mm:ss");
+                TimeStamp = answer.SubmitTime.ToString("HH:mm:ss");
                 // For example, 12 records show as "12手".
                 NbSteps = answer.Records.Count() + "手";
                 PlayerID = playerID;
@@ -137,8 +136,6 @@ namespace SampleServer
         /// </summary>
         void match_AnswerSubmited(Answer answer,int gameIndex,IDField playerID)
         {
-            var time = answer.SubmitTime;
-            time.ToString();
             Action updateView = () =>
             {
                 this.logs.Add(new LogEntry(answer,playerID));

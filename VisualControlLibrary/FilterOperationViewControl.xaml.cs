@@ -81,9 +81,8 @@ namespace VisualControlLibrary
             timer.Interval = new TimeSpan(0, 0, 0, 0, 30);
             timer.Tick += (se, ev) =>
                 {
-                    var max = scrollBarMain.Maximum;
                     // Each 30 ms tick moves a 300th of the range, about 9 s for the whole answer.
-                    scrollBarMain.Value += max / 300;
+                    scrollBarMain.Value += scrollBarMain.Maximum / 300;
                 };
             timer.Start();
             button.Content = "停止";

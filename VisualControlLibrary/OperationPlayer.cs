@@ -36,14 +36,13 @@ namespace VisualControlLibrary
             if (ans == null) return;
             step = Math.Min(ans.Records.Count(), step);
 
-            var gap = step;
-            var gap2 = step - CurrentStep;
+            var gap = step - CurrentStep;
 
-            if (gap2 == 0) return;
+            if (gap == 0) return;
 
             // Rebuilds from the start when that applies fewer records. For example, going from 100
             // to 10 applies 10 records instead of undoing 90.
-            if (gap < Math.Abs(gap2))
+            if (step < Math.Abs(gap))
             {
                 Clear();
                 for (int i = 0; i < step; i++)
@@ -52,7 +51,7 @@ namespace VisualControlLibrary
                     Field.Apply(gi.Filters[rec.FilterIndex], rec.Pos);
                 }
             }
-            else if (gap2 < 0)
+            else if (gap < 0)
             {
                 // Going back re-applies records in reverse order. This only restores the earlier
                 // field if applying a filter twice at one position cancels out.
