@@ -32,11 +32,11 @@ namespace AlraRex.CoreLibrary
                 {
                     // Each raw word is written most significant byte first, so its top byte
                     // becomes the earliest byte of the row.
-                    var tmp = bf.GetRawData(j * bf.RealWidth + i);
-                    arr[i * sizeof(int) + 0] = (byte)(tmp >> (8 * 3));
-                    arr[i * sizeof(int) + 1] = (byte)(tmp >> (8 * 2));
-                    arr[i * sizeof(int) + 2] = (byte)(tmp >> (8 * 1));
-                    arr[i * sizeof(int) + 3] = (byte)(tmp >> (8 * 0));
+                    var word = bf.GetRawData(j * bf.RealWidth + i);
+                    arr[i * sizeof(int) + 0] = (byte)(word >> (8 * 3));
+                    arr[i * sizeof(int) + 1] = (byte)(word >> (8 * 2));
+                    arr[i * sizeof(int) + 2] = (byte)(word >> (8 * 1));
+                    arr[i * sizeof(int) + 3] = (byte)(word >> (8 * 0));
                 }
                 IntPtr pNativeRow = IntPtr.Add(bitmap.BackBuffer, bitmap.BackBufferStride * j);
                 Marshal.Copy(arr, 0, pNativeRow, bitmap.BackBufferStride);
