@@ -59,7 +59,7 @@ namespace NetworkListener.Handler
                     page.Handle(match, context);
                     return;
                 }
-                catch(Exception ex)
+                catch(Exception)
                 {
                     response.StatusCode = (int)HttpStatusCode.BadRequest;
                 }

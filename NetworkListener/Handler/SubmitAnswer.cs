@@ -15,7 +15,7 @@ namespace NetworkListener.Handler
             {
                 answer = AlraRex.CoreLibrary.Answer.ParseAnswer(postText);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 
             }
